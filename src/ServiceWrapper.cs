@@ -1,0 +1,22 @@
+using System.ServiceModel;
+
+namespace KactusDiscovery
+{
+    /// <summary>
+    /// Crea el canal de sesión hacia el servicio WCF del servidor de aplicaciones
+    /// </summary>
+    public class ServiceWrapper<T>
+    {
+        /// <summary>
+        /// Canal hacia net.tcp://{host}:{puerto}/{nombre del contrato}
+        /// </summary>
+        public T Channel { get; }
+
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            var binding = new NetTcpBinding(SecurityMode.None);
+            var address = new EndpointAddress($"net.tcp://{valueA}:{valueB}/{typeof(T).Name}");
+            Channel = new ChannelFactory<T>(binding, address).CreateChannel();
+        }
+    }
+}
