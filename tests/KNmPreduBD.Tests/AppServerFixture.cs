@@ -41,8 +41,7 @@ namespace KNmPreduBD.Tests
 
         public void Restart()
         {
-            process.Kill();
-            process.WaitForExit();
+            Dispose();
             Start();
         }
 
