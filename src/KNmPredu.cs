@@ -39,6 +39,9 @@ namespace KNmPreduBD
         /// </summary>
         private void InicializaServer()
         {
+            //Se aborta el canal que falló, para no dejarlo abierto al reemplazarlo
+            ((IClientChannel)com).Abort();
+
             //Se instancia el servidor utilizando de nuevo el método original
             Set_Appserver(g_valueA, g_valueB);
 
@@ -357,7 +360,7 @@ namespace KNmPreduBD
 
         /// <summary>
         /// Unlike the other methods, communication failures and timeouts do not throw here. They
-        /// return 0, set p_data_out to 0 and put the exception message in p_txtError. Fault and
+        /// return 1, set p_data_out to 0 and put the exception message in p_txtError. Fault and
         /// cast errors still throw a COMException.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
@@ -387,13 +390,13 @@ namespace KNmPreduBD
             {
                 p_data_out = 0;
                 p_txtError = Exs.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException Exs)
             {
                 p_data_out = 0;
                 p_txtError = Exs.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
