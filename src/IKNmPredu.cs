@@ -13,7 +13,7 @@ namespace KNmPreduBD
         /// <summary>
         /// Función que inicializa el servidor con las configuraciones dadas
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
 
         /// <summary>
         /// Función que Abre y cierra la sesion de un programa referenciado en kar_programa1

@@ -27,8 +27,8 @@ namespace KNmPreduBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         public KNmPredu()
         {
@@ -43,7 +43,7 @@ namespace KNmPreduBD
             ((IClientChannel)com).Abort();
 
             //Se instancia el servidor utilizando de nuevo el método original
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
 
             //Se vuelve a realizar el login de usuario
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1) throw new COMException(g_Txterror);
@@ -53,11 +53,11 @@ namespace KNmPreduBD
         /// This sets the endpoint for every later call. The two values are stored first so that a
         /// reconnect can call this method again with the same arguments.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = (new ServiceWrapper<ServiceReference.IKNmPreduWCF>(valueA, valueB)).Channel;
+            g_host = host;
+            g_port = port;
+            com = (new ServiceWrapper<ServiceReference.IKNmPreduWCF>(host, port)).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

@@ -12,10 +12,10 @@ namespace KactusDiscovery
         /// </summary>
         public T Channel { get; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             var binding = new NetTcpBinding(SecurityMode.None);
-            var address = new EndpointAddress($"net.tcp://{valueA}:{valueB}/{typeof(T).Name}");
+            var address = new EndpointAddress($"net.tcp://{host}:{port}/{typeof(T).Name}");
             Channel = new ChannelFactory<T>(binding, address).CreateChannel();
         }
     }
