@@ -76,10 +76,9 @@ namespace KNmPreduBD
         {
             try
             {
-                Object response = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result goes back to COM as DBNull, which the caller sees as a Null
                 // variant rather than an empty reference.
-                return response ?? System.DBNull.Value;
+                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? System.DBNull.Value;
             }
             catch (FaultException ex)
             {
@@ -92,16 +91,14 @@ namespace KNmPreduBD
                 InicializaServer();
 
                 //Y reintentamos el método, si falla de nuevo toca revisar como esta que el servidor si esta bien
-                Object response = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return response ?? System.DBNull.Value;
+                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? System.DBNull.Value;
             }
             catch (System.TimeoutException)
             {
                 //Esto es el timeout del canal Iniciado por código
                 InicializaServer();
                 //Y reintentamos el método, si falla de nuevo toca revisar como esta que el servidor si esta bien
-                Object response = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return response ?? System.DBNull.Value;
+                return com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData) ?? System.DBNull.Value;
 
             }
             catch (Exception ex)
@@ -198,7 +195,7 @@ namespace KNmPreduBD
             {
                 // Failures here are not retried. A communication failure reconnects and tries once
                 // more, but a timeout is reported with the inactivity message.
-                return com.AS_DataRequest(ProviderName, (object[])tmpArray);
+                return com.AS_DataRequest(ProviderName, tmpArray);
             }
 
             catch (FaultException ex)
@@ -212,7 +209,7 @@ namespace KNmPreduBD
                 InicializaServer();
 
                 //Y reintentamos el método, si falla de nuevo toca revisar como esta que el servidor si esta bien
-                return com.AS_DataRequest(ProviderName, (object[])tmpArray);
+                return com.AS_DataRequest(ProviderName, tmpArray);
             }
             catch (System.TimeoutException ex)
             {
@@ -374,10 +371,9 @@ namespace KNmPreduBD
 
                 // The COM caller must pass an object array. Any other type throws and ends up as a
                 // COMException.
-                object[] pDataIn = (object[])p_data_in;
                 object[] pDataOut;
 
-                int resp = com.ProgramLogin(pDataIn, out pDataOut, out p_txtError);
+                int resp = com.ProgramLogin((object[])p_data_in, out pDataOut, out p_txtError);
                 p_data_out = pDataOut;
                 
                 return resp;
@@ -510,9 +506,8 @@ namespace KNmPreduBD
         {
             try
             {
-                object[] tmpArrPrograma = (object[])(pArrPrograma);
                 object[] outputData;
-                com.BuscarPathProgramaArreglo(tmpArrPrograma, pStParams, pStTipUsua, pStCodUsua, out outputData);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out outputData);
                 pDataOUT = outputData;
             }
             catch (FaultException ex)
@@ -540,9 +535,7 @@ namespace KNmPreduBD
         {
             try
             {
-                object[] tmpArreglo = (object[])pDataIN;
-                int Resp = com.GenerarRMT(tmpArreglo);
-                return Resp;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -570,8 +563,7 @@ namespace KNmPreduBD
         {
             try
             {
-                object[] tmpArreglo = (object[])pDataIN;
-                com.AsignaEmpresa(tmpArreglo);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -600,9 +592,8 @@ namespace KNmPreduBD
         {
             try
             {
-                object[] tmpArreglo = (object[])pDataIN;
                 object[] outputData;
-                int Resp = com.EjecutarSQL(tmpArreglo, out outputData, out pStError);
+                int Resp = com.EjecutarSQL((object[])pDataIN, out outputData, out pStError);
                 pDataOUT = outputData;
                 return Resp;
             }
@@ -617,9 +608,8 @@ namespace KNmPreduBD
                 InicializaServer();
 
                 //Y reintentamos el método, si falla de nuevo toca revisar como esta que el servidor si esta bien
-                object[] tmpArreglo = (object[])pDataIN;
                 object[] outputData;
-                int Resp = com.EjecutarSQL(tmpArreglo, out outputData, out pStError);
+                int Resp = com.EjecutarSQL((object[])pDataIN, out outputData, out pStError);
                 pDataOUT = outputData;
                 return Resp;
             }
@@ -629,9 +619,8 @@ namespace KNmPreduBD
                 InicializaServer();
 
                 //Y reintentamos el método, si falla de nuevo toca revisar como esta que el servidor si esta bien
-                object[] tmpArreglo = (object[])pDataIN;
                 object[] outputData;
-                int Resp = com.EjecutarSQL(tmpArreglo, out outputData, out pStError);
+                int Resp = com.EjecutarSQL((object[])pDataIN, out outputData, out pStError);
                 pDataOUT = outputData;
                 return Resp;
             }
