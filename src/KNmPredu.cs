@@ -193,8 +193,8 @@ namespace KNmPreduBD
 
             try
             {
-                // Failures here are not retried. A communication failure reconnects and tries once
-                // more, but a timeout is reported with the inactivity message.
+                // A communication failure reconnects and tries once more, but a timeout is reported
+                // with the inactivity message.
                 return com.AS_DataRequest(ProviderName, tmpArray);
             }
 
